@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -1703,6 +1704,68 @@ namespace PelleFen
             // pictos.
             AfficherPremierePage();
             RechargerMenu();
+        }
+
+        /// <summary>
+        /// Chargement des pages et des oeuvres d'un ouvrage dans pages et pictos
+        /// </summary>
+        public static void ChargerOuvrage(string ouvrage)
+        {
+            // The books folder of the current configuration, which the settings may have changed.
+            string PelleFen = ((Config)Application.Current.Properties["config"]).Configuration.CheminOuvrages;
+            MainWindow.pages.Clear();
+            IniFile fichierIni = new IniFile(Path.Combine(PelleFen, ouvrage + ".ini"));
+            ICollection ic = fichierIni.GetSection("Pages ouvrage");
+            string[] listePages = new string[ic.Count];
+            ic.CopyTo(listePages, 0);
+            int[] iPage = Array.ConvertAll(listePages, z => int.Parse(z));
+            Array.Sort(iPage);
+            foreach (int numero in iPage)
+            {
+                string imagePage = fichierIni.GetValue("Pages ouvrage", numero.ToString());
+                imagePage = Path.Combine(PelleFen, imagePage);
+                MainWindow.pages.Add(new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePage)));
+            }
+            MainWindow.pictos.Clear();
+            fichierIni = new IniFile(Path.Combine(PelleFen, ouvrage + "_oeuvres.ini"));
+            ICollection ilOeuvres = fichierIni.GetSections().Keys;
+            string[] listeOeuvres = new string[ilOeuvres.Count];
+            ilOeuvres.CopyTo(listeOeuvres, 0);
+            foreach (string oeuvre in listeOeuvres.OrderBy(x => x))
+            {
+                int i;
+                string NumeroString = "";
+                string oeuvre1 = oeuvre.Substring(oeuvre.LastIndexOf(" "));
+                for (int n = 0; n < oeuvre1.Length; n++)
+                {
+                    if (int.TryParse(oeuvre1[n].ToString(), out i))
+                    {
+                        NumeroString += i.ToString();
+                    }
+                }
+                int.TryParse(NumeroString, out i);
+                MainWindow.Picto picto = new MainWindow.Picto();
+                picto.Numero = i;
+                picto.Nom = fichierIni.GetValue(oeuvre, "Nom");
+                string cheminImageOeuvre = fichierIni.GetValue(oeuvre, "Image");
+                cheminImageOeuvre = Path.Combine(PelleFen, cheminImageOeuvre);
+                if (System.IO.File.Exists(cheminImageOeuvre))
+                {
+                    picto.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(cheminImageOeuvre, UriKind.Absolute));
+                }
+                else
+                {
+                    picto.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/book-3510326_640.jpg"));
+                }
+                picto.Titre = fichierIni.GetValue(oeuvre, "Titre");
+                picto.Description = fichierIni.GetValue(oeuvre, "Description");
+                picto.Audio = fichierIni.GetValue(oeuvre, "Audio");
+                picto.Video = fichierIni.GetValue(oeuvre, "Video");
+                // Absent or 0: the artwork offers no form.
+                int.TryParse(fichierIni.GetValue(oeuvre, "Formulaire"), out int formulaire);
+                picto.Formulaire = formulaire == 0 ? (int?)null : formulaire;
+                MainWindow.pictos.Add(picto);
+            }
         }
 
         /// <summary>

@@ -84,6 +84,7 @@ namespace PelleFen
                 bouttonAjouterFormulaire.ToolTip = Messages.AJOUTER_FORMULAIRE;
                 TextActiverMode.Text = Messages.ACTIVER_MODE;
                 LabelEnregistrer.Content = Messages.ENREGISTRER;
+                LabelFermer.Content = Messages.FERMER;
 
                 // Only the first two letters of the ISO name are used. The Arabic template runs
                 // right to left, the others are identical, and any unlisted language gets the
@@ -116,8 +117,6 @@ namespace PelleFen
 
                     foreach (string ledossier in listeDossiers)
                     {
-                        // After the loop, _dossier holds the full path of the last folder listed.
-                        _dossier = ledossier;
                         string ouvrage = new DirectoryInfo(ledossier).Name;
                         // This removes the 8-character "_oeuvres" suffix that the search pattern
                         // matched. For example, "Book1_oeuvres" gives "Book1", the name of the
@@ -193,6 +192,8 @@ namespace PelleFen
                                         sTitre,
                                         sImage
                                     };
+                                // The open book, which the close button loads into the main window.
+                                _dossier = ouvrage;
                                 IniFile fichierIniOuvrage = new IniFile(Path.Combine(PelleFen, ouvrage + ".ini"));
                                 ICollection ic = fichierIniOuvrage.GetSection("Pages ouvrage");
                                 string[] listePages = new string[ic.Count];
@@ -591,54 +592,11 @@ namespace PelleFen
                     }
                 }
 
-                MainWindow.pages.Clear();
-                IniFile fichierIni = new IniFile(Path.Combine(PelleFen, _dossier + ".ini"));
-                ICollection ic = fichierIni.GetSection("Pages ouvrage");
-                string[] listePages = new string[ic.Count];
-                ic.CopyTo(listePages, 0);
-                int[] iPage = Array.ConvertAll(listePages, z => int.Parse(z));
-                Array.Sort(iPage);
-                foreach (int numero in iPage)
-                {
-                    string imagePage = fichierIni.GetValue("Pages ouvrage", numero.ToString());
-                    imagePage = Path.Combine(PelleFen, imagePage);
-                    MainWindow.pages.Add(new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePage)));
-                }
-                MainWindow.pictos.Clear();
-                fichierIni = new IniFile(Path.Combine(PelleFen, _dossier + "_oeuvres.ini"));
-                ICollection ilOeuvres = fichierIni.GetSections().Keys;
-                string[] listeOeuvres = new string[ilOeuvres.Count];
-                ilOeuvres.CopyTo(listeOeuvres, 0);
-                foreach (string oeuvre in listeOeuvres.OrderBy(x => x))
-                {
-                    int i;
-                    string NumeroString = "";
-                    string oeuvre1 = oeuvre.Substring(oeuvre.LastIndexOf(" "));
-                    for (int n = 0; n < oeuvre1.Length; n++)
-                    {
-                        if (int.TryParse(oeuvre1[n].ToString(), out i))
-                        {
-                            NumeroString += i.ToString();
-                        }
-                    }
-                    int.TryParse(NumeroString, out i);
-                    MainWindow.Picto picto = new MainWindow.Picto();
-                    picto.Numero = i;
-                    picto.Nom = fichierIni.GetValue(oeuvre, "Nom");
-                    string cheminImageOeuvre = fichierIni.GetValue(oeuvre, "Image");
-                    cheminImageOeuvre = Path.Combine(PelleFen, cheminImageOeuvre);
-                    if (System.IO.File.Exists(cheminImageOeuvre))
-                    {
-                        picto.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(cheminImageOeuvre, UriKind.Absolute));
-                    }
-                    else
-                    {
-                        picto.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/book-3510326_640.jpg"));
-                    }
-                    picto.Titre = fichierIni.GetValue(oeuvre, "Titre");
-                    picto.Description = fichierIni.GetValue(oeuvre, "Description");
-                    MainWindow.pictos.Add(picto);
-                }
+                MainWindow.ChargerOuvrage(_dossier);
+                // The edits were given up above, so the closing prompt must not ask again.
+                listePagesModifiee = false;
+                listeOeuvresModifiee = false;
+                _win.Close();
             }
             catch (Exception ex)
             {
@@ -1095,9 +1053,15 @@ namespace PelleFen
                             // back as the page number, so this format and the parser in the book
                             // button handler must change together. From the 27th artwork on a
                             // page, the letter runs past 'z' into '{' and beyond.
-                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Image", oOeuvre.Image.Substring(PelleFen.Length + 1));
+                            // An artwork without an image holds "" or the books folder itself,
+                            // and is saved with an empty Image.
+                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Image", oOeuvre.Image.StartsWith(PelleFen + "\\") ? oOeuvre.Image.Substring(PelleFen.Length + 1) : "");
                             oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Nom", oOeuvre.Nom);
+                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Titre", oOeuvre.Titre);
                             oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Description", oOeuvre.Description);
+                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Audio", oOeuvre.Audio);
+                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Video", oOeuvre.Video);
+                            oOeuvreIni.SetValue(dossier + " " + iPage.ToString("D2") + lettre, "Formulaire", oOeuvre.Formulaire.ToString());
                             iOeuvre += 1;
                         }
                         // Refresh redraws the artwork list so the renumbered values appear.
