@@ -66,7 +66,7 @@ namespace PelleFen {
                 mediaPlayerBoutons.Visibility = System.Windows.Visibility.Collapsed;
                 mediaPlayer.Visibility = System.Windows.Visibility.Collapsed;
                 progression.Visibility = System.Windows.Visibility.Collapsed;
-                progressAudioBarre.Visibility = System.Windows.Visibility.Collapsed;
+                progressAudioBarre.Visibility = System.Windows.Visibility.Hidden;
 
                 //lecture des specs de configuration
                 config = ((Config)(Application.Current.Properties["config"]));
