@@ -491,34 +491,41 @@ namespace PelleFen
                     {
                         if (File.Exists(s_theme))
                         {
-                            XmlDocument document = new XmlDocument();
-                            // Malformed XML throws here, and the exception leaves the constructor
-                            // through its catch.
-                            document.Load(s_theme);
-                            SignedXml signedXml = new SignedXml(document);
-                            // First XML-DSig Signature element; the indexer yields null when there
-                            // is none.
-                            XmlNode node = document.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0];
-                            if (node != null)
+                            try
                             {
-                                var rsa = System.Security.Cryptography.RSA.Create();
-                                rsa.FromXmlString(s_publicKey);
-                                signedXml.LoadXml((XmlElement)node);
-                                // Verifies against the key above, not against any key carried in
-                                // the file.
-                                bool valid = signedXml.CheckSignature(rsa);
-                                rsa.Clear();
-                                rsa.Dispose();
-                                if (valid)
+                                XmlDocument document = new XmlDocument();
+                                // Malformed XML, or a Signature element that is not a valid signature,
+                                // throws; the catch below treats the file as invalid.
+                                document.Load(s_theme);
+                                SignedXml signedXml = new SignedXml(document);
+                                // First XML-DSig Signature element; the indexer yields null when there
+                                // is none.
+                                XmlNode node = document.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0];
+                                if (node != null)
                                 {
-                                    break;
+                                    var rsa = System.Security.Cryptography.RSA.Create();
+                                    rsa.FromXmlString(s_publicKey);
+                                    signedXml.LoadXml((XmlElement)node);
+                                    // Verifies against the key above, not against any key carried in
+                                    // the file.
+                                    bool valid = signedXml.CheckSignature(rsa);
+                                    rsa.Clear();
+                                    rsa.Dispose();
+                                    if (valid)
+                                    {
+                                        break;
+                                    }
+                                    else
+                                    {
+                                        erreur = true;
+                                    }
                                 }
                                 else
                                 {
                                     erreur = true;
                                 }
                             }
-                            else
+                            catch (Exception ex) when (ex is XmlException || ex is CryptographicException)
                             {
                                 erreur = true;
                             }

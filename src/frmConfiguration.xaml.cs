@@ -170,7 +170,21 @@ namespace PelleFen
                     _lignes[i].Item2.SetValue(_lignes[i].Item1, valeurs[i], null);
                 }
 
-                config.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelleFen", "PelleFen.xml"));
+                // After a language change the file is written without Formulaires, so that the next
+                // start reads the sample forms of the new language; this run keeps its forms.
+                Config.Formulaire[] formulaires = config.Configuration.Formulaires;
+                if (langue != (string)Application.Current.Properties["Langue"])
+                {
+                    config.Configuration.Formulaires = null;
+                }
+                try
+                {
+                    config.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelleFen", "PelleFen.xml"));
+                }
+                finally
+                {
+                    config.Configuration.Formulaires = formulaires;
+                }
                 using (RegistryKey cle = Registry.CurrentUser.CreateSubKey("Software\\PelleFen"))
                 {
                     cle.SetValue("Langue", langue);

@@ -48,6 +48,10 @@ public class ConfigTests
             Assert.Equal(4, relu.Formulaires.Length);
             Assert.Equal("Reservation", relu.Formulaires[0].TypeFormulaire);
             Assert.Null(relu.Formulaires[1]);
+            // Saved after a language change: no forms in the file, so MainWindow() reads the samples.
+            config.Configuration.Formulaires = null;
+            config.Save(chemin);
+            Assert.Null(new Config(chemin).Configuration.Formulaires);
         }
         finally
         {
