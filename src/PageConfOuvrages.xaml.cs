@@ -179,6 +179,7 @@ namespace PelleFen
 
                                 collectionPages.Clear();
                                 collectionOeuvres.Clear();
+                                fichiersASupprimer.Clear();
                                 listePagesModifiee = false;
                                 listeOeuvresModifiee = false;
                                 bouttonEnregistrer.Visibility = Visibility.Hidden;
@@ -760,17 +761,13 @@ namespace PelleFen
                             imagePage.Source = objBitmapImage;
 
                             oPage modif = listBoxPages.SelectedItem as oPage;
-                            try
+                            // The old image is only queued here; the file is deleted when the book
+                            // is saved. Nothing is queued when the new file landed on the same
+                            // path and has just overwritten it.
+                            if (modif.Image != destination)
                             {
-                                // The old image is deleted now, not at save, and any failure is
-                                // ignored. This is skipped when the new file landed on the same
-                                // path and has just overwritten it.
-                                if (modif.Image != destination && File.Exists(modif.Image))
-                                {
-                                    File.Delete(modif.Image);
-                                }
+                                fichiersASupprimer.Add(modif.Image);
                             }
-                            catch {; }
                             modif.Image = destination;
                             // Refresh redraws the list so the new path shown through
                             // DisplayMemberPath appears.
@@ -1017,8 +1014,11 @@ namespace PelleFen
                     // Suppression des anciens fichiers ini
                     Collection<string> infosModifications = listBoxPages.Tag as Collection<string>;
                     string dossier = infosModifications.ElementAt(0);
-                    string titreOuvrage = infosModifications.ElementAt(1);
-                    string imageOuvrage = infosModifications.ElementAt(2);
+                    // Title and cover are read from the file itself, which PageModifierOuvrage may
+                    // have rewritten since the book was opened.
+                    IniFile ancienIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini"));
+                    string titreOuvrage = ancienIni.GetValue("Infos ouvrage", "Titre");
+                    string imageOuvrage = ancienIni.GetValue("Infos ouvrage", "Image");
                     // The old files are deleted before the new IniFile objects are built on the
                     // same paths, so the rewritten files hold only what the in-memory collections
                     // contain. File.Delete does nothing when a file is already missing.
