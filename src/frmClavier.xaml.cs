@@ -33,6 +33,11 @@ namespace PelleFen
                     wpLettres.Children.Add(Touche(c));
                 }
                 wpLettres.Width = 10 * 54;
+                // Signes d'une adresse électronique, d'une date ou d'une adresse postale
+                foreach (char c in "@.-_'/,")
+                {
+                    wpSignes.Children.Add(Touche(c));
+                }
                 bouttonEffacer.Content = Messages.EFFACER;
                 bouttonFermer.Content = Messages.FERMER;
             }
@@ -58,7 +63,10 @@ namespace PelleFen
         public void Show(TextBox cible, bool chiffres)
         {
             _cible = cible;
+            // Fermée avec la fenêtre de la zone de texte
+            Owner = Window.GetWindow(cible);
             wpLettres.Visibility = chiffres ? Visibility.Collapsed : Visibility.Visible;
+            wpSignes.Visibility = wpLettres.Visibility;
             bouttonEspace.Visibility = wpLettres.Visibility;
             Show();
         }
@@ -69,6 +77,23 @@ namespace PelleFen
         public void Show(ref TextBox cible)
         {
             Show(cible, false);
+        }
+
+        /// <summary>
+        /// En bas de la zone de travail, centré, pour laisser voir la zone de texte
+        /// </summary>
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            try
+            {
+                Rect zone = SystemParameters.WorkArea;
+                Left = zone.Left + (zone.Width - ActualWidth) / 2;
+                Top = zone.Bottom - ActualHeight;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "frmClavier : 05", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void Touche_Click(object sender, RoutedEventArgs e)
