@@ -1355,7 +1355,8 @@ namespace PelleFen
                                 {
                                     Numeroselection++;
                                 }
-                                if (Picto.Numero == imageIndex + 1 || Montrer.Ouvrage == config.Configuration.Montrer)
+                                // As in the first pass, a forced close ends the rest of the round.
+                                if (_fermeeParForce == false && (Picto.Numero == imageIndex + 1 || Montrer.Ouvrage == config.Configuration.Montrer))
                                 {
                                     // Skips exactly the artwork already shown, that is the same
                                     // page and the same rank.

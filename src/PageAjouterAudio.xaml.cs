@@ -76,6 +76,8 @@ namespace PelleFen
                 DispatcherTimer timer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
                 timer.Tick += timer_Tick;
                 timer.Start();
+                // Stopped when the frame moves on to another page; a new load starts a new one.
+                Unloaded += (ss, ee) => timer.Stop();
             }
             catch (Exception ex)
             {
@@ -176,9 +178,9 @@ namespace PelleFen
                 {
                     nomFichier = Path.GetFileName(fichier_a_copier);
                     chemin = Path.Combine(PelleFen, _ouvrage + "_oeuvres", nomFichier);
+                    // A failed copy is reported by the catch below, and the link is left as it was.
                     if (fichier_a_copier != chemin)
-                        try { File.Copy(fichier_a_copier, chemin, true); }
-                        catch { }
+                        File.Copy(fichier_a_copier, chemin, true);
                 }
                 if (_audioModifie || File.Exists(chemin))
                 {

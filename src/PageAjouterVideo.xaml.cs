@@ -95,6 +95,8 @@ namespace PelleFen
                 };
                 timer.Tick += timer_Tick;
                 timer.Start();
+                // Stopped when the frame moves on to another page; a new load starts a new one.
+                Unloaded += (ss, ee) => timer.Stop();
             }
             catch (Exception ex)
             {
@@ -223,11 +225,10 @@ namespace PelleFen
                         nomFichier = Path.GetFileName(fichier_a_copier);
                         chemin = Path.Combine(PelleFen, _ouvrage + "_oeuvres", nomFichier);
                         // This avoids copying a file onto itself when it was picked from the
-                        // artwork folder. Copy errors are swallowed, and the File.Exists check
-                        // below decides what gets recorded.
+                        // artwork folder. A failed copy is reported by the catch below, and the
+                        // link is left as it was.
                         if (fichier_a_copier != chemin)
-                            try { File.Copy(fichier_a_copier, chemin, true); }
-                            catch { }
+                            File.Copy(fichier_a_copier, chemin, true);
                     };
                     if (_videoModifiee)
                     {

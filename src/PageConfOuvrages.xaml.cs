@@ -1006,12 +1006,7 @@ namespace PelleFen
                 // case no book file is rewritten and only the Configuration flag below is written.
                 if (listePagesModifiee || listeOeuvresModifiee)
                 {
-                    // The flags are cleared before anything is written. If a write throws, the
-                    // catch below reports it, but the page already counts as saved and no longer
-                    // prompts on leave.
-                    listePagesModifiee = false;
-                    listeOeuvresModifiee = false;
-                    // Suppression des anciens fichiers ini
+                    // Remplacement des anciens fichiers ini
                     Collection<string> infosModifications = listBoxPages.Tag as Collection<string>;
                     string dossier = infosModifications.ElementAt(0);
                     // Title and cover are read from the file itself, which PageModifierOuvrage may
@@ -1019,13 +1014,14 @@ namespace PelleFen
                     IniFile ancienIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini"));
                     string titreOuvrage = ancienIni.GetValue("Infos ouvrage", "Titre");
                     string imageOuvrage = ancienIni.GetValue("Infos ouvrage", "Image");
-                    // The old files are deleted before the new IniFile objects are built on the
-                    // same paths, so the rewritten files hold only what the in-memory collections
-                    // contain. File.Delete does nothing when a file is already missing.
-                    File.Delete(Path.Combine(PelleFen, dossier + ".ini"));
-                    File.Delete(Path.Combine(PelleFen, dossier + "_oeuvres.ini"));
-                    IniFile oPageIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini"));
-                    IniFile oOeuvreIni = new IniFile(Path.Combine(PelleFen, dossier + "_oeuvres.ini"));
+                    // The new files are built under a .tmp name, cleared first, so they hold only
+                    // what the in-memory collections contain. They replace the old files once both
+                    // are written; if anything throws before, the old files stay and the catch
+                    // below reports it. File.Delete does nothing when a file is already missing.
+                    File.Delete(Path.Combine(PelleFen, dossier + ".ini.tmp"));
+                    File.Delete(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
+                    IniFile oPageIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini.tmp"));
+                    IniFile oOeuvreIni = new IniFile(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
                     oPageIni.SetValue("Infos ouvrage", "Image", imageOuvrage);
                     oPageIni.SetValue("Infos ouvrage", "Titre", titreOuvrage);
                     int iPage = 0;
@@ -1069,6 +1065,14 @@ namespace PelleFen
                     }
                     oPageIni.Save();
                     oOeuvreIni.Save();
+                    File.Copy(Path.Combine(PelleFen, dossier + ".ini.tmp"), Path.Combine(PelleFen, dossier + ".ini"), true);
+                    File.Copy(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"), Path.Combine(PelleFen, dossier + "_oeuvres.ini"), true);
+                    File.Delete(Path.Combine(PelleFen, dossier + ".ini.tmp"));
+                    File.Delete(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
+                    // Only a complete write counts as saved; after a failure the page still
+                    // prompts on leave.
+                    listePagesModifiee = false;
+                    listeOeuvresModifiee = false;
 
                     // Effacement des fichiers non utilisés
                     foreach (string fichier in fichiersASupprimer)
