@@ -1009,19 +1009,21 @@ namespace PelleFen
                     // Remplacement des anciens fichiers ini
                     Collection<string> infosModifications = listBoxPages.Tag as Collection<string>;
                     string dossier = infosModifications.ElementAt(0);
+                    string fichierOuvrage = Path.Combine(PelleFen, dossier + ".ini");
+                    string fichierOeuvres = Path.Combine(PelleFen, dossier + "_oeuvres.ini");
                     // Title and cover are read from the file itself, which PageModifierOuvrage may
                     // have rewritten since the book was opened.
-                    IniFile ancienIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini"));
+                    IniFile ancienIni = new IniFile(fichierOuvrage);
                     string titreOuvrage = ancienIni.GetValue("Infos ouvrage", "Titre");
                     string imageOuvrage = ancienIni.GetValue("Infos ouvrage", "Image");
                     // The new files are built under a .tmp name, cleared first, so they hold only
                     // what the in-memory collections contain. They replace the old files once both
                     // are written; if anything throws before, the old files stay and the catch
                     // below reports it. File.Delete does nothing when a file is already missing.
-                    File.Delete(Path.Combine(PelleFen, dossier + ".ini.tmp"));
-                    File.Delete(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
-                    IniFile oPageIni = new IniFile(Path.Combine(PelleFen, dossier + ".ini.tmp"));
-                    IniFile oOeuvreIni = new IniFile(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
+                    File.Delete(fichierOuvrage + ".tmp");
+                    File.Delete(fichierOeuvres + ".tmp");
+                    IniFile oPageIni = new IniFile(fichierOuvrage + ".tmp");
+                    IniFile oOeuvreIni = new IniFile(fichierOeuvres + ".tmp");
                     oPageIni.SetValue("Infos ouvrage", "Image", imageOuvrage);
                     oPageIni.SetValue("Infos ouvrage", "Titre", titreOuvrage);
                     int iPage = 0;
@@ -1065,10 +1067,10 @@ namespace PelleFen
                     }
                     oPageIni.Save();
                     oOeuvreIni.Save();
-                    File.Copy(Path.Combine(PelleFen, dossier + ".ini.tmp"), Path.Combine(PelleFen, dossier + ".ini"), true);
-                    File.Copy(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"), Path.Combine(PelleFen, dossier + "_oeuvres.ini"), true);
-                    File.Delete(Path.Combine(PelleFen, dossier + ".ini.tmp"));
-                    File.Delete(Path.Combine(PelleFen, dossier + "_oeuvres.ini.tmp"));
+                    File.Copy(fichierOuvrage + ".tmp", fichierOuvrage, true);
+                    File.Copy(fichierOeuvres + ".tmp", fichierOeuvres, true);
+                    File.Delete(fichierOuvrage + ".tmp");
+                    File.Delete(fichierOeuvres + ".tmp");
                     // Only a complete write counts as saved; after a failure the page still
                     // prompts on leave.
                     listePagesModifiee = false;
