@@ -1243,7 +1243,7 @@ namespace PelleFen
 
                     // The property may be unset; the cast to bool? then yields null, which does
                     // not block.
-                    if ((bool?)Application.Current.Properties["msgboxagba"] == true)
+                    if ((bool?)Application.Current.Properties["msgbox_en_cours"] == true)
                     {
                         return;
                     }
@@ -1426,12 +1426,12 @@ namespace PelleFen
                 if (_timerAccueilSecondes > (_delaiEcranAccueil + _delaiPopupOeuvre))
                 {
                     // Unset gives null, which does not block.
-                    bool? erreurmsgbox = (bool?)Application.Current.Properties["msgboxagba"];
+                    bool? msgboxEnCours = (bool?)Application.Current.Properties["msgbox_en_cours"];
                     // This cast requires utilisateur_actif to be set; Window_Loaded sets it before
                     // starting this timer.
                     DateTime date1 = (DateTime)Application.Current.Properties["utilisateur_actif"];
                     double ecoule = DateTime.Now.Subtract(date1).TotalSeconds;
-                    if (erreurmsgbox != true && !_configuration_en_cours && ecoule > (_delaiEcranAccueil + _delaiPopupOeuvre) && frmAccueil == null)
+                    if (msgboxEnCours != true && !_configuration_en_cours && ecoule > (_delaiEcranAccueil + _delaiPopupOeuvre) && frmAccueil == null)
                     {
                         if (frmOeuvre != null)
                         {

@@ -68,7 +68,7 @@ namespace PelleFen
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            Application.Current.Properties["msgboxagba"] = true;
+            Application.Current.Properties["msgbox_en_cours"] = true;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace PelleFen
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
-            Application.Current.Properties["msgboxagba"] = false;
+            Application.Current.Properties["msgbox_en_cours"] = false;
         }
 
         private void BouttonOK_Click(object sender, RoutedEventArgs e)
