@@ -31,7 +31,7 @@ namespace PelleFen
             InitializeComponent();
         }
 
-        public PageAjouterOeuvre(bool ajouter, Frame frame, string ouvrage, int numeroPage, ref ListBox listbox, ref Image imagee)
+        public PageAjouterOeuvre(bool ajouter, Frame frame, string ouvrage, int numeroPage, ref ListBox listbox, ref Image imageOeuvre)
         {
             PelleFen = Path.Combine("C:\\", "PelleFen");
 
@@ -60,7 +60,7 @@ namespace PelleFen
 
                 _frame = frame;
                 _listbox = listbox;
-                _image = imagee;
+                _image = imageOeuvre;
                 _ouvrage = ouvrage;
                 _numeroPage = numeroPage;
                 _ajouter = ajouter;

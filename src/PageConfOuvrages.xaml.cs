@@ -202,10 +202,10 @@ namespace PelleFen
                                 // A non-numeric key makes int.Parse throw, which aborts the whole
                                 // load into the catch below. The numeric sort puts "10" after "9",
                                 // whereas a string sort would put it before "2".
-                                int[] Ients = Array.ConvertAll(listePages, z => int.Parse(z));
-                                Array.Sort(Ients);
+                                int[] numerosPages = Array.ConvertAll(listePages, z => int.Parse(z));
+                                Array.Sort(numerosPages);
                                 string sImagePage = "";
-                                foreach (int x in Ients)
+                                foreach (int x in numerosPages)
                                 {
                                     ObservableCollection<Oeuvre> listeOeuvres = new ObservableCollection<Oeuvre>();
                                     listeOeuvresModifiee = false;
