@@ -393,7 +393,7 @@ namespace PelleFen
             {
                 // If no frmConfiguration window is open, FirstOrDefault yields null and the next
                 // line throws into the catch below.
-                Window wFenetreConfig = (Window)System.Windows.Application.Current.Windows.OfType<frmConfiguration>().FirstOrDefault();
+                Window wFenetreConfig = System.Windows.Application.Current.Windows.OfType<frmConfiguration>().FirstOrDefault();
                 wFenetreConfig.Opacity = 0.3;
 
                 // Create a blur effect to apply to the Window.

@@ -127,7 +127,7 @@ namespace PelleFen
                     {
                         // The placeholder is only shown: _nouvelleImage is unchanged, so saving
                         // writes no new image.
-                        imageCouverture.Source = (new BitmapImage(new Uri(@"pack://application:,,,/Images/book-3510326_640.jpg")));
+                        imageCouverture.Source = new BitmapImage(new Uri(@"pack://application:,,,/Images/book-3510326_640.jpg"));
                     }
                     LabelFermerOuvrage.Content = Messages.ENREGISTRER;
                 }
@@ -187,7 +187,7 @@ namespace PelleFen
                     source.CacheOption = BitmapCacheOption.OnLoad;
                     source.UriSource = new Uri(_nouvelleImage);
                     source.EndInit();
-                    _image.Source = (ImageSource)source;
+                    _image.Source = source;
                     // Stored relative to the works folder, as
                     // <ouvrage>_oeuvres\<ouvrage>_mini.<ext>.
                     iniFile.SetValue("Infos ouvrage", "Image", Path.Combine(_ouvrage + "_oeuvres", _ouvrage + "_mini" + extension));

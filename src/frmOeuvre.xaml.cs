@@ -69,7 +69,7 @@ namespace PelleFen {
                 progressAudioBarre.Visibility = System.Windows.Visibility.Hidden;
 
                 //lecture des specs de configuration
-                config = ((Config)(Application.Current.Properties["config"]));
+                config = (Config)Application.Current.Properties["config"];
                 // The field's default is replaced here, and media file paths are combined with
                 // CheminOuvrages.
                 _PelleFen = config.Configuration.CheminOuvrages;
@@ -615,7 +615,7 @@ namespace PelleFen {
                         if (_lectureEnCours) {
                             // While playing, the bar gets a random value from 0 to 99 every 100
                             // ms. It is a moving indicator, not a measured audio level.
-                            progressAudioBarre.Value = (double)_randomAudio.Next(100);
+                            progressAudioBarre.Value = _randomAudio.Next(100);
                         }
                     }
                 }
