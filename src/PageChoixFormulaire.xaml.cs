@@ -43,7 +43,7 @@ namespace PelleFen
                 // The same icons as the books tab shows for forms 1 to 4.
                 string[] noms = { Messages.NON, Messages.RESERVATION, Messages.CONTACT, Messages.SONDAGE, Messages.ACHAT };
                 string[] icones = { null, "pixabay-calendar-316814_640.png", "pixabay-contact-us-1908763_640.png", "pixabay-ballot-box-32384_640.png", "pixabay-credit-card-1369111_640.png" };
-                for (int n = 0; n < 5; n++)
+                for (int n = 0; n < _choix.Length; n++)
                 {
                     StackPanel sp = new StackPanel { Orientation = Orientation.Horizontal };
                     if (icones[n] != null)
