@@ -703,6 +703,7 @@ namespace PelleFen {
                 // click closes the overlay and ShowDialog returns.
                 darkwindow.Background = new System.Windows.Media.VisualBrush(mediaPlayer);
                 darkwindow.MouseDown += ((ss, ee) => { darkwindow.Close(); });
+                darkwindow.Owner = this;
                 darkwindow.ShowDialog();
                 darkwindow.Close();
                 darkwindow = null;
